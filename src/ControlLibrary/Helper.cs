@@ -91,7 +91,7 @@ namespace ControlLibrary
             countries.Add("do", "Dominican Republic");
             countries.Add("dz", "Algeria");
             countries.Add("ec", "Ecuador");
-            countries.Add("edu ", " Educational");
+            countries.Add("edu", "Educational");
             countries.Add("ee", "Estonia");
             countries.Add("eg", "Egypt");
             countries.Add("eh", "Western Sahara");
@@ -202,7 +202,7 @@ namespace ControlLibrary
             countries.Add("nu", "Niue");
             countries.Add("nz", "New Zealand");
             countries.Add("om", "Oman");
-            countries.Add("org ", "Non-Profit Making Organisations");
+            countries.Add("org", "Non-Profit Making Organisations");
             countries.Add("pa", "Panama");
             countries.Add("pe", "Peru");
             countries.Add("pf", "Polynesia");

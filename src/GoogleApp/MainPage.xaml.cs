@@ -35,7 +35,7 @@ namespace GoogleApp
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)
         {
-            NavigationService.Navigate(new System.Uri("/Search.xaml?q=" + txtSearch.Text, UriKind.Relative));
+            NavigationService.Navigate(new System.Uri("/Search.xaml?q=" + Uri.EscapeDataString(txtSearch.Text), UriKind.Relative));
         }
 
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)

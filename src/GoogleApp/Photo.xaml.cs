@@ -197,7 +197,8 @@ namespace GoogleApp
 
         /// <summary>
         /// Panning moves the scale centre against the finger, held within 0 and the panel size. A
-        /// centre past the image height times the scale is pulled back to that value.
+        /// centre past the image width (across) or height (down) times the scale is pulled back to
+        /// that value.
         /// </summary>
         private void OnDragDelta(object sender, DragDeltaGestureEventArgs e)
         {
@@ -212,9 +213,9 @@ namespace GoogleApp
             {
                 transform.CenterX = ContentPanel.ActualWidth;
             }
-            else if (transform.CenterX > ((content.Height) * transform.ScaleX))
+            else if (transform.CenterX > ((content.Width) * transform.ScaleX))
             {
-                transform.CenterX = ((content.Height) * transform.ScaleX);
+                transform.CenterX = ((content.Width) * transform.ScaleX);
             }
 
             if (transform.CenterY < 0)

@@ -12,6 +12,7 @@ using Microsoft.Phone.Tasks;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using GoogleApp_7._1_.Resources;
 
 namespace GoogleApp
 {
@@ -20,8 +21,8 @@ namespace GoogleApp
     public partial class Search : PhoneApplicationPage
     {
         /// <summary>
-        /// Own history list for the back and forward buttons. pageCount is the count of entries,
-        /// not an index. Back and forward read Urls[pageCount].
+        /// Own history list for the back and forward buttons. pageCount is the count of entries up
+        /// to and including the page shown, so that page is Urls[pageCount - 1].
         /// </summary>
         private List<Uri> Urls = new List<Uri>();
         NavigationMode navgationMode = NavigationMode.New;
@@ -66,9 +67,7 @@ namespace GoogleApp
                     int imageCount = ControlLibrary.Helper.GetImageCount(e.Value);
                     if (imageCount >= 0)
                     {
-                        // The field values go in unescaped, so a "&" inside any of them splits the
-                        // query that Photo reads.
-                        this.NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + imagesList.ElementAt(imageCount).Url + "&w=" + imagesList.ElementAt(imageCount).Width + "&h=" + imagesList.ElementAt(imageCount).Height + "&size=" + imagesList.ElementAt(imageCount).Size + "&title=" + imagesList.ElementAt(imageCount).Title + "&thumbnail=" + imagesList.ElementAt(imageCount).ThumbnailUrl, UriKind.RelativeOrAbsolute));
+                        this.NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Url) + "&w=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Width) + "&h=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Height) + "&size=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Size) + "&title=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Title) + "&thumbnail=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).ThumbnailUrl), UriKind.RelativeOrAbsolute));
                     }
                 }
             }
@@ -131,7 +130,7 @@ namespace GoogleApp
                 {
                     // A new page after stepping back drops the forward entries. E.g. with 5
                     // entries and pageCount 2, entries 2 to 4 go, leaving 2.
-                    if (pageCount > 0 && pageCount < (Urls.Count - 1))
+                    if (pageCount > 0 && pageCount < Urls.Count)
                     {
                         Urls.RemoveRange(pageCount, Urls.Count - pageCount);
                     }
@@ -260,16 +259,16 @@ namespace GoogleApp
             emailComposeTask.Show();
         }
         /// <summary>
-        /// Back is ignored at pageCount 0. It moves pageCount by one and marks the mode so
+        /// Back is ignored on the first page. It moves pageCount by one and marks the mode so
         /// browser_Navigated does not record the page again.
         /// </summary>
         private void ApplicationBarIconButton_Click(object sender, EventArgs e)
         {
-            if (Urls.Count > 0 && pageCount > 0)
+            if (Urls.Count > 0 && pageCount > 1)
             {
                 navgationMode = NavigationMode.Back;
                 pageCount--;
-                browser.Navigate(Urls[pageCount]);
+                browser.Navigate(Urls[pageCount - 1]);
             }
         }
 
@@ -284,11 +283,11 @@ namespace GoogleApp
 
         private void ApplicationBarIconButton_Click_2(object sender, EventArgs e)
         {
-            if (Urls.Count > 0 && pageCount < Urls.Count - 1)
+            if (Urls.Count > 0 && pageCount < Urls.Count)
             {
                 navgationMode = NavigationMode.Forward;
                 pageCount++;
-                browser.Navigate(Urls[pageCount]);
+                browser.Navigate(Urls[pageCount - 1]);
             }
         }
 
