@@ -165,9 +165,7 @@ namespace System.Windows.Input
     public enum Key
     {
         None,
-        Back,
-        Enter,
-        Space
+        Enter
     }
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);

@@ -26,14 +26,12 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode navigationMode)
+        public NavigationEventArgs(Uri uri, NavigationMode navigationMode)
         {
-            Content = content;
             Uri = uri;
             NavigationMode = navigationMode;
         }
 
-        public object Content { get; private set; }
         public Uri Uri { get; private set; }
         public NavigationMode NavigationMode { get; private set; }
     }
@@ -42,13 +40,11 @@ namespace System.Windows.Navigation
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
 
-        public Uri Uri { get; private set; }
         public Exception Exception { get; private set; }
         public bool Handled { get; set; }
     }
@@ -97,13 +93,6 @@ namespace Microsoft.Phone.Controls
         LandscapeRight = 34
     }
 
-    public enum SupportedPageOrientation
-    {
-        Portrait = 1,
-        Landscape = 2,
-        PortraitOrLandscape = 3
-    }
-
     public class OrientationChangedEventArgs : EventArgs
     {
         public OrientationChangedEventArgs(PageOrientation orientation)
@@ -121,7 +110,6 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
         public ApplicationBar ApplicationBar { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
         public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
         public event EventHandler<CancelEventArgs> BackKeyPress;
 
@@ -202,7 +190,7 @@ namespace Microsoft.Phone.Controls
             var xaml = XamlLoader.Read(assembly, parts[0]);
             if (xaml == null)
             {
-                var args = new NavigationFailedEventArgs(source, new InvalidOperationException("No XAML at " + parts[0]));
+                var args = new NavigationFailedEventArgs(new InvalidOperationException("No XAML at " + parts[0]));
                 NavigationFailed?.Invoke(this, args);
                 if (!args.Handled)
                 {
@@ -245,7 +233,7 @@ namespace Microsoft.Phone.Controls
             this.source = source;
             Content = page;
             Console.WriteLine("page: " + source + " (" + page.GetType().FullName + ")");
-            var e = new NavigationEventArgs(page, source, mode);
+            var e = new NavigationEventArgs(source, mode);
             page.NavigatedTo(e);
             page.RaiseLoaded();
             Navigated?.Invoke(this, e);
@@ -299,8 +287,8 @@ namespace Microsoft.Phone.Controls
                 {
                     loading = null;
                     Source = uri;
-                    Console.WriteLine("browser: " + uri);
-                    Navigated?.Invoke(this, new NavigationEventArgs(null, uri, NavigationMode.New));
+                    Console.WriteLine("browser: " + uri.AbsoluteUri);
+                    Navigated?.Invoke(this, new NavigationEventArgs(uri, NavigationMode.New));
                 }
             });
         }
@@ -312,9 +300,8 @@ namespace Microsoft.Phone.Controls
 
         internal void Fail()
         {
-            var uri = loading ?? Source;
             loading = null;
-            NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(uri, new WebException("The page failed to load.")));
+            NavigationFailed?.Invoke(this, new NavigationFailedEventArgs(new WebException("The page failed to load.")));
         }
     }
 

@@ -40,7 +40,6 @@ namespace Microsoft.Phone.Shell
 
     public class ApplicationBarIconButton : ApplicationBarMenuItem
     {
-        public Uri IconUri { get; set; }
     }
 
     public class ProgressIndicator
@@ -186,12 +185,10 @@ namespace Microsoft.Advertising.Mobile.UI
         {
             ApplicationId = applicationId;
             AdUnitId = adUnitId;
-            IsAutoRefreshEnabled = isAutoRefreshEnabled;
         }
 
         public string ApplicationId { get; private set; }
         public string AdUnitId { get; private set; }
-        public bool IsAutoRefreshEnabled { get; private set; }
     }
 }
 

@@ -23,7 +23,7 @@ namespace WindowsPhone
             get { return Application.Current.closed; }
         }
 
-        public static PhoneApplicationFrame Frame
+        static PhoneApplicationFrame Frame
         {
             get { return (PhoneApplicationFrame)Application.Current.RootVisual; }
         }
@@ -69,7 +69,7 @@ namespace WindowsPhone
             if (target == null && bar != null)
             {
                 target = bar.Buttons.Cast<ApplicationBarMenuItem>().Concat(bar.MenuItems.Cast<ApplicationBarMenuItem>())
-                    .FirstOrDefault(item => item.Text == nameOrText);
+                    .FirstOrDefault(i => i.Text == nameOrText);
             }
             var button = target as ButtonBase;
             var item = target as ApplicationBarMenuItem;
@@ -197,7 +197,7 @@ namespace WindowsPhone
                 }
                 if (o is WebBrowser)
                 {
-                    parts.Add("source=" + ((WebBrowser)o).Source);
+                    parts.Add("source=" + ((WebBrowser)o).Source?.AbsoluteUri);
                 }
                 if (o is Image && ((Image)o).Source is BitmapImage)
                 {

@@ -99,7 +99,6 @@ namespace System.Windows
             Height = double.NaN;
         }
 
-        public string Name { get; set; }
         public object Tag { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }

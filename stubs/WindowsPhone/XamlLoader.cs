@@ -52,11 +52,6 @@ namespace WindowsPhone
                     if (name == "Name")
                     {
                         names[attribute.Value] = obj;
-                        var named = obj as FrameworkElement;
-                        if (named != null)
-                        {
-                            named.Name = attribute.Value;
-                        }
                     }
                     continue;
                 }
