@@ -29,7 +29,7 @@ namespace GoogleApp.Tests
             Phone.RunUntilIdle();
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             Console.SetOut(console);
         }

@@ -24,7 +24,7 @@ namespace GoogleApp.Tests
             Search("cats");
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             server.Dispose();
             base.Dispose();
