@@ -326,10 +326,10 @@ namespace System.Windows.Media.Imaging
                         : File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, uri.OriginalString.TrimStart('/')));
                     Open(bytes);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     state = "failed";
-                    dispatcher.BeginInvoke(() => ImageFailed?.Invoke(this, new ExceptionRoutedEventArgs(e)));
+                    dispatcher.BeginInvoke(() => ImageFailed?.Invoke(this, new ExceptionRoutedEventArgs()));
                 }
                 Interlocked.Decrement(ref dispatcher.pending);
             });

@@ -20,8 +20,7 @@ namespace System.Windows.Navigation
         New,
         Back,
         Forward,
-        Refresh,
-        Reset
+        Refresh
     }
 
     public class NavigationEventArgs : EventArgs

@@ -29,23 +29,10 @@ namespace System.Windows
 
     public class ExceptionRoutedEventArgs : RoutedEventArgs
     {
-        public ExceptionRoutedEventArgs(Exception errorException)
-        {
-            ErrorException = errorException;
-        }
-
-        public Exception ErrorException { get; private set; }
     }
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
-        {
-            ExceptionObject = ex;
-            Handled = handled;
-        }
-
-        public Exception ExceptionObject { get; private set; }
         public bool Handled { get; set; }
     }
 
@@ -162,7 +149,7 @@ namespace System.Windows
             {
                 exception = exception.InnerException;
             }
-            var args = new ApplicationUnhandledExceptionEventArgs(exception, false);
+            var args = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, args);
             Console.WriteLine("unhandled exception: " + exception.Message + (args.Handled ? " (handled)" : ""));
             if (!args.Handled)
