@@ -238,7 +238,7 @@ namespace System.Windows.Media.Imaging
         // What the image holds: "loading", the bytes it opened with, or its failure.
         internal string state = "loading";
 
-        public virtual void SetSource(Stream streamSource)
+        public void SetSource(Stream streamSource)
         {
             var memory = new MemoryStream();
             streamSource.CopyTo(memory);
