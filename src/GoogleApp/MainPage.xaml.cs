@@ -25,7 +25,8 @@ namespace GoogleApp
         private void MainPage_Loaded(object sender, RoutedEventArgs e)
         {
             // The ad is built in code and placed in Stack_Add. At 480 by 80 it spans the full
-            // portrait width.
+            // portrait width. Loaded comes again each time the page is shown, so it is added once.
+            this.Loaded -= MainPage_Loaded;
             AdControl addContro_top = new AdControl(AppResource.ApplicationId, AppResource.middleAddId, true); ;
             addContro_top.Height = 80;
             addContro_top.Width = 480;
@@ -47,7 +48,10 @@ namespace GoogleApp
             {
                 // On OK the event stays uncancelled and Back carries on. Any back entry is dropped
                 // first. On Cancel, the page stays.
-                NavigationService.RemoveBackEntry();
+                if (NavigationService.CanGoBack)
+                {
+                    NavigationService.RemoveBackEntry();
+                }
                 return;
             }
             e.Cancel = true;

@@ -114,6 +114,7 @@ namespace GoogleApp
                                     content.Tag = thmbnail;
                                     imageUrl = thmbnail;
                                 }
+                                arg.Result.Dispose();
                             }
                             // The indicator is hidden even when the download returned no data; the
                             // thumbnail then stays on screen.
@@ -139,12 +140,18 @@ namespace GoogleApp
             request.OnRequestComplete += new EventHandler<ControlLibrary.RequestEventArg>((xsender, arg) =>
             {
                 // SavePicture runs on the request's completion thread; only the message box and
-                // the indicator go back to the UI thread.
+                // the indicator go back to the UI thread. A failed download saves nothing.
+                if (arg.Result == null)
+                {
+                    this.Dispatcher.BeginInvoke(() => SystemTray.ProgressIndicator.IsVisible = false);
+                    return;
+                }
                 using (Microsoft.Xna.Framework.Media.MediaLibrary library = new Microsoft.Xna.Framework.Media.MediaLibrary())
                 {
                     //no check for duplicacy, since this is an added overhead and slows down the saving process.
                     //if a duplicate exists, the new image is saved with a suffix.
                     library.SavePicture("GooleImageSearch_" + DateTime.UtcNow.Ticks.ToString(), arg.Result);
+                    arg.Result.Dispose();
                     //back to UI thread
                     this.Dispatcher.BeginInvoke(() =>
                     {

@@ -52,7 +52,7 @@ namespace GoogleApp
         List<GoogleImagesInfo> imagesList = new List<GoogleImagesInfo>();
         /// <summary>
         /// A "metadata" message replaces the parsed image list. A later "click" message gives an
-        /// index into that list. A negative index is ignored; an index past the end throws.
+        /// index into that list. An index outside the list is ignored.
         /// </summary>
         void browser_ScriptNotify(object sender, Microsoft.Phone.Controls.NotifyEventArgs e)
         {
@@ -65,7 +65,7 @@ namespace GoogleApp
                 else if (e.Value.StartsWith("{\"msg\":\"click\""))
                 {
                     int imageCount = ControlLibrary.Helper.GetImageCount(e.Value);
-                    if (imageCount >= 0)
+                    if (imageCount >= 0 && imageCount < imagesList.Count)
                     {
                         this.NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Url) + "&w=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Width) + "&h=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Height) + "&size=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Size) + "&title=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).Title) + "&thumbnail=" + Uri.EscapeDataString(imagesList.ElementAt(imageCount).ThumbnailUrl), UriKind.RelativeOrAbsolute));
                     }
@@ -152,6 +152,7 @@ namespace GoogleApp
         private void browser_NavigationFailed(object sender, System.Windows.Navigation.NavigationFailedEventArgs e)
         {
             progress.Visibility = Visibility.Collapsed;
+            navgationMode = NavigationMode.New;
         }
 
         /// <summary>
@@ -161,7 +162,7 @@ namespace GoogleApp
         private void browser_Navigating(object sender, NavigatingEventArgs e)
         {
             progress.Visibility = Visibility.Visible;
-            if (System.Convert.ToString(e.Uri).Contains("http://www.google.com/imgres?")) //Callback for imge click literal
+            if (System.Convert.ToString(e.Uri).Contains("://www.google.com/imgres?")) //Callback for imge click literal
             {
                 string url = ControlLibrary.Helper.GetQueryString("imgurl", e.Uri.Query);
                 string reUrl = ControlLibrary.Helper.GetQueryString("imgrefurl", e.Uri.Query);
@@ -182,7 +183,7 @@ namespace GoogleApp
                         if (ext.ToLower() == "png" || ext.ToLower().Contains("jpg") || ext.ToLower() == "gif")
                         {
                             e.Cancel = true;
-                            NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + System.Convert.ToString(e.Uri), UriKind.Relative)); //for imge opening
+                            NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + Uri.EscapeDataString(System.Convert.ToString(e.Uri)), UriKind.Relative)); //for imge opening
                         }
                     }
                     catch
@@ -205,15 +206,18 @@ namespace GoogleApp
             }
         }
         /// <summary>
-        /// OnNavigatedTo needs the "q" query value; a missing key throws. It runs on every return
-        /// to this page, so coming back from Photo runs the search again.
+        /// OnNavigatedTo needs the "q" query value; a missing key throws. The search runs only
+        /// while the page has no history, so coming back from Photo keeps the page being browsed.
         /// </summary>
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             base.OnNavigatedTo(e);
             IDictionary<string, string> QueryDictionary = this.NavigationContext.QueryString;
-            txtSearch.Text = QueryDictionary["q"];
-            Navigate(QueryDictionary["q"]);
+            if (Urls.Count == 0)
+            {
+                txtSearch.Text = QueryDictionary["q"];
+                Navigate(QueryDictionary["q"]);
+            }
         }
         private void Navigate(string query)
         {

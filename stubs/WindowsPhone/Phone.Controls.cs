@@ -72,6 +72,11 @@ namespace System.Windows.Navigation
             return frame.Navigate(source);
         }
 
+        public bool CanGoBack
+        {
+            get { return frame.CanGoBack; }
+        }
+
         public void RemoveBackEntry()
         {
             frame.RemoveBackEntry();
@@ -219,12 +224,14 @@ namespace Microsoft.Phone.Controls
             Show(entry.Key, entry.Value, NavigationMode.Back);
         }
 
+        // As on the phone, an empty back stack has no entry to remove.
         public void RemoveBackEntry()
         {
-            if (backStack.Count > 0)
+            if (backStack.Count == 0)
             {
-                backStack.Pop();
+                throw new InvalidOperationException("The back stack is empty.");
             }
+            backStack.Pop();
         }
 
         void Show(Uri source, PhoneApplicationPage page, NavigationMode mode)

@@ -20,6 +20,10 @@ namespace GoogleApp.Tests
             Assert.Equal("Image480_80", ad.AdUnitId);
             Assert.Equal(480, ad.Width);
             Assert.Equal(80, ad.Height);
+
+            Do(() => Phone.Tap("settings"));
+            Do(Phone.Back);
+            Assert.Single(Named<StackPanel>("Stack_Add").Children);
         }
 
         [Theory]
@@ -57,6 +61,14 @@ namespace GoogleApp.Tests
             Do(Phone.Back);
             Assert.True(Phone.Closed);
             Assert.Contains("message box: Do you want to exit this App? -> OK", Output.ToString());
+        }
+
+        [Fact]
+        public void BackOnTheStartPageLeavesTheApp()
+        {
+            Do(Phone.Back);
+            Assert.True(Phone.Closed);
+            Assert.DoesNotContain("unhandled exception", Output.ToString());
         }
 
         [Fact]

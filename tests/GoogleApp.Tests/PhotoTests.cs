@@ -95,6 +95,11 @@ namespace GoogleApp.Tests
             string line = Output.ToString().Split('\n').Single(l => l.StartsWith("picture saved: "));
             Assert.Equal(Server.Gif(40), File.ReadAllBytes(line.Substring("picture saved: ".Length).Trim()));
             Assert.Contains("message box: Image Saved -> OK", Output.ToString());
+
+            server.Files.Remove("/full.gif");
+            Do(() => Phone.Tap("save image"));
+            Assert.False(SystemTray.ProgressIndicator.IsVisible);
+            Assert.Single(Output.ToString().Split('\n'), l => l.StartsWith("message box: Image Saved"));
         }
 
         [Fact]

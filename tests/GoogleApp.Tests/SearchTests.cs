@@ -103,6 +103,10 @@ namespace GoogleApp.Tests
         {
             using (var server = new Server())
             {
+                Do(() => Phone.Notify("{\"msg\":\"click\",\"value\":0}"));
+                Assert.IsType<Search>(Phone.Page);
+                Assert.DoesNotContain("unhandled exception", Output.ToString());
+
                 string url = server.Root + "img?id=1&s=2";
                 Do(() => Phone.Notify(Metadata(Record(server.Root + "a.gif", server.Root + "ta.gif", "a"), Record(url, server.Root + "t.gif", "b & c"))));
                 Do(() => Phone.Notify("{\"msg\":\"click\",\"value\":1}"));
