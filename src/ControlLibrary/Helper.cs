@@ -315,14 +315,14 @@ namespace ControlLibrary
         /// </summary>
         public static string GetQueryString(string key, string queryString)
         {
-            string c = queryString.TrimStart('?');
-            string[] ar = c.Split('&');
-            for (int i = 0; i < ar.Length; i++)
+            string query = queryString.TrimStart('?');
+            string[] pairs = query.Split('&');
+            for (int i = 0; i < pairs.Length; i++)
             {
-                string get_key = ar[i].Split('=')[0];
+                string pairKey = pairs[i].Split('=')[0];
                 {
-                    if (key == get_key)
-                        return ar[i].Split('=')[1];
+                    if (key == pairKey)
+                        return pairs[i].Split('=')[1];
                 }
             }
             return string.Empty;

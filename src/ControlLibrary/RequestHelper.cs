@@ -50,9 +50,9 @@ public class RequestHelper    {
         request.UserAgent = "Mozilla/5.0 (compatible; MSIE 10.0; Windows NT 6.2; WOW64; Trident/6.0)";
         // The callback runs off the UI thread, so OnRequestComplete handlers must dispatch to it
         // before touching controls.
-        request.BeginGetResponse(EndReponse, request);
+        request.BeginGetResponse(EndResponse, request);
     }
-    void EndReponse(IAsyncResult asyncResult)
+    void EndResponse(IAsyncResult asyncResult)
     {
         var requestData = asyncResult.AsyncState as HttpWebRequest;
         

@@ -27,11 +27,11 @@ namespace GoogleApp
             // The ad is built in code and placed in Stack_Add. At 480 by 80 it spans the full
             // portrait width. Loaded comes again each time the page is shown, so it is added once.
             this.Loaded -= MainPage_Loaded;
-            AdControl addContro_top = new AdControl(AppResource.ApplicationId, AppResource.middleAddId, true); ;
-            addContro_top.Height = 80;
-            addContro_top.Width = 480;
-            addContro_top.Visibility = Visibility.Visible;
-            Stack_Add.Children.Add(addContro_top);
+            AdControl adControl = new AdControl(AppResource.ApplicationId, AppResource.middleAddId, true); ;
+            adControl.Height = 80;
+            adControl.Width = 480;
+            adControl.Visibility = Visibility.Visible;
+            Stack_Add.Children.Add(adControl);
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e)

@@ -66,8 +66,8 @@ namespace GoogleApp
             SystemTray.ProgressIndicator.IsVisible = true;
             IDictionary<string, string> QueryDictionary = this.NavigationContext.QueryString;
             string url = imageUrl = QueryDictionary["imgurl"];
-            string thmbnail = QueryDictionary.ContainsKey("thumbnail") ? QueryDictionary["thumbnail"] : QueryDictionary["imgurl"];
-            ShowImage(url, thmbnail);
+            string thumbnail = QueryDictionary.ContainsKey("thumbnail") ? QueryDictionary["thumbnail"] : QueryDictionary["imgurl"];
+            ShowImage(url, thumbnail);
             base.OnNavigatedTo(e);
         }
         /// <summary>
@@ -75,12 +75,12 @@ namespace GoogleApp
         /// full download starts only after the thumbnail opens, so a failed thumbnail never fetches
         /// the full image.
         /// </summary>
-        private void ShowImage(string url, string thmbnail)
+        private void ShowImage(string url, string thumbnail)
         {
             SystemTray.ProgressIndicator.IsIndeterminate = true;
             SystemTray.ProgressIndicator.IsVisible = true;
-            bool thumbanilLoad = false;
-            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(thmbnail));
+            bool thumbnailLoaded = false;
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage(new Uri(thumbnail));
             bitmap.ImageFailed += (a, s) =>
             {
                 this.content.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Images/no_preview.gif", UriKind.Relative));
@@ -91,9 +91,9 @@ namespace GoogleApp
             bitmap.ImageOpened += (e, ar) =>
             {
                 ResetScale();
-                if (!thumbanilLoad)
+                if (!thumbnailLoaded)
                 {
-                    thumbanilLoad = true;
+                    thumbnailLoaded = true;
                     ControlLibrary.RequestHelper request = new ControlLibrary.RequestHelper();
                     request.OnRequestComplete += new EventHandler<ControlLibrary.RequestEventArg>((xsender, arg) =>
                     {
@@ -110,9 +110,9 @@ namespace GoogleApp
                                 }
                                 catch
                                 {
-                                    bitmap.UriSource = new Uri(thmbnail);
-                                    content.Tag = thmbnail;
-                                    imageUrl = thmbnail;
+                                    bitmap.UriSource = new Uri(thumbnail);
+                                    content.Tag = thumbnail;
+                                    imageUrl = thumbnail;
                                 }
                                 arg.Result.Dispose();
                             }

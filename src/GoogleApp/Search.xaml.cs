@@ -25,7 +25,7 @@ namespace GoogleApp
         /// to and including the page shown, so that page is Urls[pageCount - 1].
         /// </summary>
         private List<Uri> Urls = new List<Uri>();
-        NavigationMode navgationMode = NavigationMode.New;
+        NavigationMode navigationMode = NavigationMode.New;
         int pageCount = 0;
         public Search()
         {
@@ -35,11 +35,11 @@ namespace GoogleApp
             browser.NavigationFailed += new System.Windows.Navigation.NavigationFailedEventHandler(browser_NavigationFailed);
             browser.Navigated += new EventHandler<System.Windows.Navigation.NavigationEventArgs>(browser_Navigated);
             // The ad is built in code with fixed 480x80 px, the standard phone banner size.
-            Microsoft.Advertising.Mobile.UI.AdControl ad1 = new Microsoft.Advertising.Mobile.UI.AdControl(AppResource.ApplicationId, AppResource.middleAddId, true);
-            ad1.Height = 80;
-            ad1.Width = 480;
-            ad1.Visibility = Visibility.Visible;
-            grid_add.Children.Add(ad1);
+            Microsoft.Advertising.Mobile.UI.AdControl adControl = new Microsoft.Advertising.Mobile.UI.AdControl(AppResource.ApplicationId, AppResource.middleAddId, true);
+            adControl.Height = 80;
+            adControl.Width = 480;
+            adControl.Visibility = Visibility.Visible;
+            grid_add.Children.Add(adControl);
             SearchUnit = SearchResult.Web;
             this.browser.MouseMove += new MouseEventHandler(browser_MouseMove);
             this.browser.MouseLeftButtonDown += new MouseButtonEventHandler(browser_MouseLeftButtonDown);
@@ -120,9 +120,9 @@ namespace GoogleApp
         void browser_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
             progress.Visibility = Visibility.Collapsed;
-            if (navgationMode != NavigationMode.New)
+            if (navigationMode != NavigationMode.New)
             {
-                navgationMode = NavigationMode.New;
+                navigationMode = NavigationMode.New;
             }
             else
             {
@@ -152,7 +152,7 @@ namespace GoogleApp
         private void browser_NavigationFailed(object sender, System.Windows.Navigation.NavigationFailedEventArgs e)
         {
             progress.Visibility = Visibility.Collapsed;
-            navgationMode = NavigationMode.New;
+            navigationMode = NavigationMode.New;
         }
 
         /// <summary>
@@ -162,14 +162,14 @@ namespace GoogleApp
         private void browser_Navigating(object sender, NavigatingEventArgs e)
         {
             progress.Visibility = Visibility.Visible;
-            if (System.Convert.ToString(e.Uri).Contains("://www.google.com/imgres?")) //Callback for imge click literal
+            if (System.Convert.ToString(e.Uri).Contains("://www.google.com/imgres?")) //Callback for image click literal
             {
                 string url = ControlLibrary.Helper.GetQueryString("imgurl", e.Uri.Query);
                 string reUrl = ControlLibrary.Helper.GetQueryString("imgrefurl", e.Uri.Query);
                 var height = Convert.ToDouble(ControlLibrary.Helper.GetQueryString("h", e.Uri.Query));
                 var width = Convert.ToDouble(ControlLibrary.Helper.GetQueryString("w", e.Uri.Query));
                 e.Cancel = true;
-                NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + url, UriKind.Relative)); //for imge opening
+                NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + url, UriKind.Relative)); //for image opening
             }
             else
             {
@@ -183,7 +183,7 @@ namespace GoogleApp
                         if (ext.ToLower() == "png" || ext.ToLower().Contains("jpg") || ext.ToLower() == "gif")
                         {
                             e.Cancel = true;
-                            NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + Uri.EscapeDataString(System.Convert.ToString(e.Uri)), UriKind.Relative)); //for imge opening
+                            NavigationService.Navigate(new Uri("/Photo.xaml?imgurl=" + Uri.EscapeDataString(System.Convert.ToString(e.Uri)), UriKind.Relative)); //for image opening
                         }
                     }
                     catch
@@ -270,7 +270,7 @@ namespace GoogleApp
         {
             if (Urls.Count > 0 && pageCount > 1)
             {
-                navgationMode = NavigationMode.Back;
+                navigationMode = NavigationMode.Back;
                 pageCount--;
                 browser.Navigate(Urls[pageCount - 1]);
             }
@@ -281,7 +281,7 @@ namespace GoogleApp
         /// </summary>
         private void ApplicationBarIconButton_Click_1(object sender, EventArgs e)
         {
-            navgationMode = NavigationMode.Refresh;
+            navigationMode = NavigationMode.Refresh;
             browser.Navigate(browser.Source);
         }
 
@@ -289,7 +289,7 @@ namespace GoogleApp
         {
             if (Urls.Count > 0 && pageCount < Urls.Count)
             {
-                navgationMode = NavigationMode.Forward;
+                navigationMode = NavigationMode.Forward;
                 pageCount++;
                 browser.Navigate(Urls[pageCount - 1]);
             }
