@@ -320,10 +320,8 @@ namespace ControlLibrary
             for (int i = 0; i < pairs.Length; i++)
             {
                 string pairKey = pairs[i].Split('=')[0];
-                {
-                    if (key == pairKey)
-                        return pairs[i].Split('=')[1];
-                }
+                if (key == pairKey)
+                    return pairs[i].Split('=')[1];
             }
             return string.Empty;
         }
@@ -344,8 +342,7 @@ namespace ControlLibrary
                     str = str.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries)[1];
                     // Only the closing brace is stripped. Convert.ToInt32 throws on any other
                     // leftover text, and the catch turns that into 0.
-                    int intImageCount = Convert.ToInt32(str.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries)[1].Replace("}", ""));
-                    return intImageCount;
+                    return Convert.ToInt32(str.Split(new string[] { ":" }, StringSplitOptions.RemoveEmptyEntries)[1].Replace("}", ""));
                 }
             }
             catch

@@ -27,7 +27,7 @@ namespace GoogleApp
             // The ad is built in code and placed in Stack_Add. At 480 by 80 it spans the full
             // portrait width. Loaded comes again each time the page is shown, so it is added once.
             this.Loaded -= MainPage_Loaded;
-            AdControl adControl = new AdControl(AppResource.ApplicationId, AppResource.middleAddId, true); ;
+            AdControl adControl = new AdControl(AppResource.ApplicationId, AppResource.middleAddId, true);
             adControl.Height = 80;
             adControl.Width = 480;
             adControl.Visibility = Visibility.Visible;

@@ -160,7 +160,7 @@ namespace GoogleApp
                     });
                 }
             });
-            request.MakeRequest(imgUrl.ToString(), null);
+            request.MakeRequest(imgUrl, null);
         }
         private void App_browser_Click(object sender, EventArgs e)
         {
@@ -220,9 +220,9 @@ namespace GoogleApp
             {
                 transform.CenterX = ContentPanel.ActualWidth;
             }
-            else if (transform.CenterX > ((content.Width) * transform.ScaleX))
+            else if (transform.CenterX > content.Width * transform.ScaleX)
             {
-                transform.CenterX = ((content.Width) * transform.ScaleX);
+                transform.CenterX = content.Width * transform.ScaleX;
             }
 
             if (transform.CenterY < 0)
@@ -233,9 +233,9 @@ namespace GoogleApp
             {
                 transform.CenterY = ContentPanel.ActualHeight;
             }
-            else if (transform.CenterY > ((content.Height) * transform.ScaleY))
+            else if (transform.CenterY > content.Height * transform.ScaleY)
             {
-                transform.CenterY = ((content.Height) * transform.ScaleY);
+                transform.CenterY = content.Height * transform.ScaleY;
             }
             orientation = e.Direction;
         }
