@@ -2,14 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using GoogleApp_7._1_.Resources;
 using System.Windows.Navigation;
-using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Tasks;
 using Microsoft.Advertising.Mobile.UI;
 namespace GoogleApp

@@ -168,13 +168,6 @@ namespace Microsoft.Phone.Tasks
     }
 }
 
-namespace Microsoft.Phone.Marketplace
-{
-    internal class MarketplaceNamespace
-    {
-    }
-}
-
 namespace Microsoft.Advertising.Mobile.UI
 {
     // Stand-in for the ad control: it keeps its ids and shows no ad.

@@ -305,31 +305,3 @@ namespace System.Windows.Threading
         }
     }
 }
-
-namespace System.Windows.Ink
-{
-    internal class InkNamespace
-    {
-    }
-}
-
-namespace System.Windows.Media.Animation
-{
-    internal class AnimationNamespace
-    {
-    }
-}
-
-namespace System.Windows.Resources
-{
-    internal class ResourcesNamespace
-    {
-    }
-}
-
-namespace System.Windows.Shapes
-{
-    internal class ShapesNamespace
-    {
-    }
-}
